@@ -497,6 +497,12 @@ namespace torneTec.FlexRayMM.ProjectManager
           Object fileDataObject = m_Formatter.Deserialize(gStream);
           return ReadFileDataObject(fileDataObject);
         }
+        catch (SerializationException se) when (se.InnerException is System.IO.InvalidDataException)
+        {
+            // The BinaryFormatter package wraps the error of a stream that is not gzip-compressed.
+            HandleInvalidDataException((System.IO.InvalidDataException)se.InnerException);
+            return false;
+        }
         catch(SerializationException se)
         {
             HandleSerializationException(se);
