@@ -62,11 +62,11 @@ namespace torneTec.FlexRayMM.ProjectManager
             (typeName.IndexOf('`') >= 0);
 
         /// <summary>
-        /// Splits a generic name such as "A`2[[B, x],[C, y]]" into the open name "A`2" and the
-        /// argument descriptions "B, x" and "C, y". The number after the backtick fixes how many
-        /// arguments must be found.
+        /// Splits a generic name such as "A`2[[B, x],[C, y]][]" into the open name "A`2", the
+        /// argument descriptions "B, x" and "C, y" and the array suffix "[]". The numbers after the
+        /// backticks fix how many arguments must be found.
         /// </summary>
-        private static void DecodeGenericType(string fullGenericType, out string genericType, out string[] fullInnerTypes)
+        private static void DecodeGenericType(string fullGenericType, out string genericType, out string[] fullInnerTypes, out string arraySuffix)
         {
             if (!IsGeneric(fullGenericType))
             {
@@ -85,7 +85,16 @@ namespace torneTec.FlexRayMM.ProjectManager
             // The open name keeps the backtick and the count, so the resolver is asked for "A`2"
             // and not for "A".
             genericType = fullGenericType.Substring(0, bracketIndex);
-            long argumentCount = Convert.ToInt64(fullGenericType.Substring(index + 1, (bracketIndex - index) - 1));
+            // A nested type such as "A`1+B`1" takes the arguments of each name it is nested in.
+            long argumentCount = 0;
+            foreach (string nestedName in genericType.Split('+'))
+            {
+                int countIndex = nestedName.IndexOf('`');
+                if (countIndex >= 0)
+                {
+                    argumentCount += Convert.ToInt64(nestedName.Substring(countIndex + 1));
+                }
+            }
             fullInnerTypes = new string[argumentCount];
             char[] separators = new char[] { ',', '[', ']' };
             // Depth is counted relative to the outer argument list. Depth 0 is between arguments,
@@ -148,6 +157,7 @@ namespace torneTec.FlexRayMM.ProjectManager
             {
                 throw new ArgumentException("7");
             }
+            arraySuffix = fullGenericType.Substring(startIndex + 1);
         }
 
         /// <summary>
@@ -162,7 +172,8 @@ namespace torneTec.FlexRayMM.ProjectManager
             {
                 string genericTypeName;
                 string[] innerTypes;
-                DecodeGenericType(typeName, out genericTypeName, out innerTypes);
+                string arraySuffix;
+                DecodeGenericType(typeName, out genericTypeName, out innerTypes, out arraySuffix);
                 normalType = GetNormalType(assemblyName, genericTypeName);
                 Type[] typeArguments = new Type[innerTypes.Length];
                 for (int i = 0; i < innerTypes.Length; i++)
@@ -173,6 +184,11 @@ namespace torneTec.FlexRayMM.ProjectManager
                     typeArguments[i] = GetComplexType(innerTypeName, innerAssemblyName, GetNormalType);
                 }
                 normalType = normalType.MakeGenericType(typeArguments);
+                // Each "[]" or "[,]" after the argument list makes an array of the type before it.
+                foreach (string rank in arraySuffix.Split(new char[] { '[' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    normalType = (rank == "]") ? normalType.MakeArrayType() : normalType.MakeArrayType(rank.Split(',').Length);
+                }
                 return normalType;
             }
             normalType = GetNormalType(assemblyName, typeName);

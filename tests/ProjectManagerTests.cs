@@ -23,6 +23,17 @@ namespace ProjectManager.Tests
   }
 
   /// <summary>
+  /// A generic class with a nested class, whose type name holds the nested name after the argument count.
+  /// </summary>
+  public class GenericSettings<T>
+  {
+    [Serializable]
+    public class Nested
+    {
+    }
+  }
+
+  /// <summary>
   /// Tests the jobs of the project manager, joined as the example joins it.
   /// </summary>
   public class ProjectManagerTests : IDisposable
@@ -263,6 +274,12 @@ namespace ProjectManager.Tests
       var renamingComponent = new RenamingComponent();
       Assert.True(NewProjectManager(renamingComponent).Load(file));
       Assert.IsType<GeneratorSettings>(renamingComponent.DataObject);
+
+      codeGenerators.DataObject = new List<object> { new Dictionary<string, List<int>[]>(), new GenericSettings<int>.Nested() };
+      Assert.True(projectManager.SaveAs(Path.Combine(folder, "project.fpr")));
+      Assert.True(projectManager.Load(projectManager.CurrentProjectName));
+      Assert.Equal(new[] { typeof(Dictionary<string, List<int>[]>), typeof(GenericSettings<int>.Nested) },
+        ((List<object>)codeGenerators.DataObject).Select(o => o.GetType()));
     }
   }
 }
