@@ -28,7 +28,7 @@ namespace torneTec.FlexRayMM.ProjectManager
                     {
                         throw new ArgumentException("1");
                     }
-                    typeName = fullTypeDescription.Substring(0);
+                    typeName = fullTypeDescription;
                     return;
                 }
                 switch (fullTypeDescription[startIndex])
@@ -167,14 +167,13 @@ namespace torneTec.FlexRayMM.ProjectManager
         /// </summary>
         public static Type GetComplexType(string typeName, string assemblyName, BindToType GetNormalType)
         {
-            Type normalType = null;
             if (IsGeneric(typeName))
             {
                 string genericTypeName;
                 string[] innerTypes;
                 string arraySuffix;
                 DecodeGenericType(typeName, out genericTypeName, out innerTypes, out arraySuffix);
-                normalType = GetNormalType(assemblyName, genericTypeName);
+                Type normalType = GetNormalType(assemblyName, genericTypeName);
                 Type[] typeArguments = new Type[innerTypes.Length];
                 for (int i = 0; i < innerTypes.Length; i++)
                 {
@@ -191,8 +190,7 @@ namespace torneTec.FlexRayMM.ProjectManager
                 }
                 return normalType;
             }
-            normalType = GetNormalType(assemblyName, typeName);
-            return normalType;
+            return GetNormalType(assemblyName, typeName);
         }
     }
 }
