@@ -264,11 +264,11 @@ namespace torneTec.FlexRayMM.ProjectManager
 
     void ProjectComponent_IsChangedPropertyChangedEvent(bool NewState)
     {
-      bool helper = (m_CodeGenerators.IsChanged | m_FIBEX.IsChanged | m_DataManager.IsChanged);
+      bool isChanged = (m_CodeGenerators.IsChanged | m_FIBEX.IsChanged | m_DataManager.IsChanged);
 
-      if (helper != m_IsChanged)
+      if (isChanged != m_IsChanged)
       {
-          m_IsChanged = helper;
+          m_IsChanged = isChanged;
           OnIsChangedPropertyChangedEvent(m_IsChanged);
       }
     }
